@@ -5,6 +5,7 @@ using System.ComponentModel;
 using Agilent.BasebandStudio.PropertyGridLibrary;
 using Agilent.BasebandStudio.N5103.BER;
 using Agilent.BasebandStudio.N5103.CommonUtilities;
+using Message = Agilent.BasebandStudio.N5103.CommonUtilities.Message;
 
 namespace Agilent.BasebandStudio.N5103
 {

@@ -149,7 +149,7 @@ namespace Agilent.BasebandStudio.N5103
 			{
 				// A successful send keeps the send buttons disabled until OnCAndMSendCompleted
 				// re-enables them. A refused send re-enables them at once.
-				if( e.CMButtonPressed == CMButtonType.SendCM )
+				if( e.CMButtonPressed == CMButtonType.SendCMFile )
 				{
 					// send CMF
 					if (_reTest.GetCAndMController().SendCAndMFile())

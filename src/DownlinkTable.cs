@@ -81,7 +81,7 @@ namespace Agilent.BasebandStudio.N5103
 			_wColumn = cols.Add("W Address", typeof(System.Int32));
 			_bColumn = cols.Add("B Address", typeof(System.Int32));
 			_scaleColumn = cols.Add("Power Scaling", typeof(System.Double));
-			_alignColumn = cols.Add("Alignment", typeof(AlignmentType));
+			_alignColumn = cols.Add("Alignment", typeof(AlignOption));
 
 			// Create table style
 			DataGridTableStyle style = new DataGridTableStyle();

@@ -590,7 +590,7 @@ namespace Agilent.BasebandStudio.N5103
 
         public override System.ComponentModel.TypeConverter.StandardValuesCollection GetStandardValues(System.ComponentModel.ITypeDescriptorContext context)
         {
-            CmUplinkTriggerMode[] ret = { CmUplinkTriggerMode.Immediate, CmUplinkTriggerMode.PatternBased};
+            CmUplinkTriggerModeOption[] ret = { CmUplinkTriggerModeOption.Immediate, CmUplinkTriggerModeOption.PatternBased};
 
             StandardValuesCollection ret2 = new StandardValuesCollection(ret);
             return ret2;
@@ -603,9 +603,9 @@ namespace Agilent.BasebandStudio.N5103
             switch(index)
             {
                 case 0:
-                    return (int)CmUplinkTriggerMode.Immediate;
+                    return (int)CmUplinkTriggerModeOption.Immediate;
                 case 1:
-                    return (int)CmUplinkTriggerMode.PatternBased;
+                    return (int)CmUplinkTriggerModeOption.PatternBased;
                 default:
                     throw new ApplicationException("Invalid C&M trigger mode selection: " + index);
             }

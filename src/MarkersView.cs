@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Agilent.BasebandStudio.N5103.CommonUtilities;
+using Message = Agilent.BasebandStudio.N5103.CommonUtilities.Message;
 using Agilent.BasebandStudio.N5103.Hardware;
 using Agilent.BasebandStudio.PropertyGridLibrary;
 namespace Agilent.BasebandStudio.N5103

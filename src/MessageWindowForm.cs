@@ -4,6 +4,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Agilent.BasebandStudio.N5103.CommonUtilities;
+using Message = Agilent.BasebandStudio.N5103.CommonUtilities.Message;
 
 namespace Agilent.BasebandStudio.N5103
 {

@@ -6,6 +6,7 @@ using System.IO;
 
 using Agilent.BasebandStudio.N5103.Uplink;
 using Agilent.BasebandStudio.N5103.CommonUtilities;
+using Message = Agilent.BasebandStudio.N5103.CommonUtilities.Message;
 using Agilent.BasebandStudio.N5103.Marker;
 using Agilent.BasebandStudio.N5103.Downlink;
 using Agilent.BasebandStudio.N5103.Hardware;
@@ -316,9 +317,9 @@ namespace Agilent.BasebandStudio.N5103
             {
                 _reTest.GetUplinkController().DestinationType = value;
             
-                // The disk file and sample count fields are disabled when the destination is FILE
-                // and enabled for every other destination.
-                if (_reTest.GetUplinkController().DestinationType == DestinationTypeEnum.FILE)
+                // The disk file and sample count fields are enabled only when the destination is
+                // FILE, the one destination that uses them.
+                if (_reTest.GetUplinkController().DestinationType != DestinationTypeEnum.FILE)
                 {
                     DiskFileSpec.State = DisplayState.disabled;
                     NumberOfSamplesSpec.State = DisplayState.disabled;
@@ -350,9 +351,9 @@ namespace Agilent.BasebandStudio.N5103
             {
                 _c.FramePacking = value;
 
-                // Word and bit address are editable only for PackedPosition; any other packing
-                // option disables both.
-                if (value == FramePackingOption.PackedPosition)
+                // Word and bit address are editable only for Flexible, where they place the
+                // container; packed position works them out from the AxC.
+                if (value == FramePackingOption.Flexible)
                 {
                     WWordAddressSpec.State = DisplayState.enabled;
                     BBitAddressSpec.State = DisplayState.enabled;

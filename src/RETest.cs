@@ -9,7 +9,6 @@ using System.Threading;
 using System.Xml;
 using Agilent.BasebandStudio.HwSystem;
 using Agilent.BasebandStudio.Licensing;
-using Agilent.BasebandStudio.Runtime;
 using Agilent.BasebandStudio.N5101A;
 using Agilent.BasebandStudio.N5103.BER;
 using Agilent.BasebandStudio.N5103.CAndM;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Agilent.BasebandStudio.PropertyGridLibrary;
-using Agilent.BasebandStudio.Runtime;
 using Agilent.BasebandStudio.N5103.Hardware;
 
 namespace Agilent.BasebandStudio.N5103

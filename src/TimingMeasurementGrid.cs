@@ -6,6 +6,7 @@ namespace Agilent.BasebandStudio.N5103
 	using System.ComponentModel;
 	using System.Drawing;
 	using Agilent.BasebandStudio.N5103.CommonUtilities;
+	using Message = Agilent.BasebandStudio.N5103.CommonUtilities.Message;
 	using Agilent.BasebandStudio.N5103.TimingMeasurement;
 	using Agilent.BasebandStudio.N5103.Hardware;
 
