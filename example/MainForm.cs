@@ -49,7 +49,7 @@ namespace Agilent.BasebandStudio.N5103.Example
 			_tabControl = new TabControl();
 			_tabControl.Dock = DockStyle.Fill;
 			AddTab("Link", _linkSettingsView);
-			AddTab("C&M", _cmView);
+			AddTab("C&&M", _cmView);
 			AddTab("Downlink", _downlinkView);
 			AddTab("Uplink", _uplinkView);
 			AddTab("BER", _berView);

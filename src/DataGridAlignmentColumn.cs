@@ -237,6 +237,13 @@ namespace Agilent.BasebandStudio.N5103
 			g.DrawString(str, this.DataGridTableStyle.DataGrid.Font, s, bounds);
 		}
 		/// <summary>
+		/// The overload the grid paints cells with; Mono's base implementation draws nothing.
+		/// </summary>
+		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum, Brush backBrush, Brush foreBrush, bool alignToRight)
+		{
+			Paint(g, bounds, source, rowNum, alignToRight);
+		}
+		/// <summary>
 		/// Called when data grid is set for the style
 		/// </summary>
 		/// <param name="value"></param>

@@ -63,6 +63,29 @@ namespace Agilent.BasebandStudio.N5103
 		}
 
 		/// <summary>
+		/// The index in DataSource of the item whose ValueMember is value, or -1. A DataTable keeps
+		/// the values of an enum column as the underlying integer, so such a number matches the
+		/// enum item of the same value.
+		/// </summary>
+		private int IndexOf(object value)
+		{
+			IList list = _dataSource as IList;
+			if((list == null) || (value == null) || (value == System.DBNull.Value))
+				return -1;
+
+			for(int i = 0; i < list.Count; i++)
+			{
+				object itemValue = TypeDescriptor.GetProperties(list[i])[_valueMember].GetValue(list[i]);
+				object cellValue = value;
+				if((itemValue is Enum) && !(value is Enum))
+					cellValue = Enum.ToObject(itemValue.GetType(), value);
+				if(cellValue.Equals(itemValue))
+					return i;
+			}
+			return -1;
+		}
+
+		/// <summary>
 		/// The DisplayMember of the item whose ValueMember is value, or the value itself.
 		/// </summary>
 		private string GetDisplayText(object value)
@@ -70,15 +93,11 @@ namespace Agilent.BasebandStudio.N5103
 			if((value == null) || (value == System.DBNull.Value))
 				return this.NullText;
 
-			IList list = _dataSource as IList;
-			if(list != null)
+			int index = IndexOf(value);
+			if(index >= 0)
 			{
-				foreach(object item in list)
-				{
-					PropertyDescriptorCollection props = TypeDescriptor.GetProperties(item);
-					if(value.Equals(props[_valueMember].GetValue(item)))
-						return Convert.ToString(props[_displayMember].GetValue(item));
-				}
+				object item = ((IList)_dataSource)[index];
+				return Convert.ToString(TypeDescriptor.GetProperties(item)[_displayMember].GetValue(item));
 			}
 			return value.ToString();
 		}
@@ -119,9 +138,9 @@ namespace Agilent.BasebandStudio.N5103
 				combo.DisplayMember = _displayMember;
 				combo.ValueMember = _valueMember;
 			}
-			object value = this.GetColumnValueAtRow(source, rowNum);
-			if((value != null) && (value != System.DBNull.Value))
-				combo.SelectedValue = value;
+			int index = IndexOf(this.GetColumnValueAtRow(source, rowNum));
+			if(index >= 0)
+				combo.SelectedIndex = index;
 
 			combo.Bounds = bounds;
 			combo.Visible = true;
@@ -152,6 +171,14 @@ namespace Agilent.BasebandStudio.N5103
 		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum)
 		{
 			Paint(g, bounds, source, rowNum, false);
+		}
+
+		/// <summary>
+		/// The overload the grid paints cells with; Mono's base implementation draws nothing.
+		/// </summary>
+		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum, Brush backBrush, Brush foreBrush, bool alignToRight)
+		{
+			Paint(g, bounds, source, rowNum, alignToRight);
 		}
 
 		protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum, bool alignToRight)

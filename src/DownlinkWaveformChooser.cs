@@ -232,6 +232,7 @@ namespace Agilent.BasebandStudio.N5103
 		private void _okButton_Click(object sender, System.EventArgs e)
 		{
 			Hide();
+			DialogResult = DialogResult.OK;
 
 			if(_fileName!=null)
 			{
@@ -259,6 +260,7 @@ namespace Agilent.BasebandStudio.N5103
 		private void _cancelButton_Click(object sender, System.EventArgs e)
 		{
 			Hide();
+			DialogResult = DialogResult.Cancel;
 		}
 
 		private void DownlinkWaveformChooser_Closing(object sender, System.ComponentModel.CancelEventArgs e)
