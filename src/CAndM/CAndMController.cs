@@ -63,6 +63,7 @@ namespace Agilent.BasebandStudio.N5103.CAndM
 
 		private string _protocolVersion = "1";
 		private double _hdlcBitRateAchieved = 0;
+		private Status _achievedStatus;
 		private bool _captureOnly = false;
 		private bool _isProcessing = false;
 		private Rate _lineRate = Rate.FourX_flexCPRI_2_7Mbps;
@@ -630,6 +631,7 @@ namespace Agilent.BasebandStudio.N5103.CAndM
 			if(achieved != _hdlcBitRateAchieved)
 			{
 				_hdlcBitRateAchieved = achieved;
+				UpdateStatus(_achievedStatus, achieved.ToString());
 				ControllerModel.FireModelChanged(this, new CAndMEventArgs(CAndMParam.Achieved));
 			}
 		}
@@ -664,6 +666,14 @@ namespace Agilent.BasebandStudio.N5103.CAndM
 		/// maximum) and writes the bit rate to the hardware. RETest calls it after every line rate
 		/// change.
 		/// </summary>
+		/// <summary>
+		/// The HDLC bit rate achieved, as the hardware status reads last found it.
+		/// </summary>
+		protected override void AddStatusItems(StatusMonitorModel model)
+		{
+			_achievedStatus = model.AddStatus("HDLC Bit Rate Achieved", "C&M", "The HDLC bit rate negotiated with the RE, in bit/s.", _hdlcBitRateAchieved.ToString());
+		}
+
 		public override void PostLoad()
 		{
 			FollowLineRate();

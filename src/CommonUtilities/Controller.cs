@@ -132,6 +132,17 @@ namespace Agilent.BasebandStudio.N5103.CommonUtilities
 		}
 
 		/// <summary>
+		/// Sets the text of one of the controller's status items, when there is a status monitor.
+		/// </summary>
+		protected void UpdateStatus(Status status, string text)
+		{
+			if(_statusMonitorModel != null)
+			{
+				_statusMonitorModel.UpdateStatus(status, text);
+			}
+		}
+
+		/// <summary>
 		/// Posts a message, when there is a message monitor.
 		/// </summary>
 		protected void PostMessage(string text, MessageType type)

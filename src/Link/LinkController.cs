@@ -36,6 +36,7 @@ namespace Agilent.BasebandStudio.N5103.Link
 		private object _statusLock = new object();
 
 		private LinkSetupState _currentState = LinkSetupState.Reset;
+		private Status _linkStateStatus;
 		private int _bfnCount = 0;
 		private SetClearBit _acknowledgeREReset = SetClearBit.Clear;
 		private SetClearBit _losAlarm = SetClearBit.Clear;
@@ -450,6 +451,7 @@ namespace Agilent.BasebandStudio.N5103.Link
 				{
 					LinkSetupState prevState = _currentState;
 					_currentState = state;
+					UpdateStatus(_linkStateStatus, state.ToString());
 					ControllerModel.FireModelChanged(this, new LinkEventArgs(LinkParam.CurrentState));
 					if(OnLinkStateChanged != null)
 					{
@@ -531,6 +533,14 @@ namespace Agilent.BasebandStudio.N5103.Link
 		/// <summary>
 		/// Gives the link and its SFP cages the hardware.
 		/// </summary>
+		/// <summary>
+		/// The link state, as the hardware status reads last found it.
+		/// </summary>
+		protected override void AddStatusItems(StatusMonitorModel model)
+		{
+			_linkStateStatus = model.AddStatus("Link State", "Link", "The CPRI link setup state.", _currentState.ToString());
+		}
+
 		public override void SetHardwareSystem(HgController hgController)
 		{
 			base.SetHardwareSystem(hgController);
