@@ -83,16 +83,6 @@ namespace Agilent.BasebandStudio.PropertyGridLibrary
 		}
 
 		/// <summary>
-		/// Values can be shown as labels.
-		/// </summary>
-		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
-		{
-			if (destinationType == typeof(string))
-				return true;
-			return base.CanConvertTo(context, destinationType);
-		}
-
-		/// <summary>
 		/// Turns a label into its value, typed like the standard values (an enum member, or a
 		/// bool for true/false lists).
 		/// </summary>

@@ -33,16 +33,6 @@ namespace Agilent.BasebandStudio.PropertyGridLibrary
 		}
 
 		/// <summary>
-		/// Times can be shown as text.
-		/// </summary>
-		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
-		{
-			if (destinationType == typeof(string))
-				return true;
-			return base.CanConvertTo(context, destinationType);
-		}
-
-		/// <summary>
 		/// Reads "12.5 ns" (the unit may be left out) as 12.5e-9 seconds.
 		/// </summary>
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
@@ -91,16 +81,6 @@ namespace Agilent.BasebandStudio.PropertyGridLibrary
 			if (sourceType == typeof(string))
 				return true;
 			return base.CanConvertFrom(context, sourceType);
-		}
-
-		/// <summary>
-		/// Rates can be shown as text.
-		/// </summary>
-		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
-		{
-			if (destinationType == typeof(string))
-				return true;
-			return base.CanConvertTo(context, destinationType);
 		}
 
 		/// <summary>
