@@ -88,6 +88,9 @@ namespace Agilent.BasebandStudio.N5103
 			//And finally add the table style into the table styles collection of our grid
 
 			dataGrid1.TableStyles.Add(tableStyle);
+			// Made read-only once the style is in: Mono's DataGrid, made read-only before, leaves the
+			// first row added out of its row count.
+			dataGrid1.ReadOnly = true;
 
 		}
 
@@ -183,7 +186,6 @@ namespace Agilent.BasebandStudio.N5103
 			this.dataGrid1.HeaderForeColor = System.Drawing.SystemColors.ControlText;
 			this.dataGrid1.Location = new System.Drawing.Point(0, 0);
 			this.dataGrid1.Name = "dataGrid1";
-			this.dataGrid1.ReadOnly = true;
 			this.dataGrid1.Size = new System.Drawing.Size(453, 534);
 			this.dataGrid1.TabIndex = 0;
 			// 

@@ -207,6 +207,8 @@ namespace Agilent.BasebandStudio.N5103.Tests
 				Assert.Equal(1, table.Rows.Count);
 				Assert.Equal("Simulated System", table.Rows[0]["Message"]);
 				Assert.Equal(MessageType.WARNING.ToString(), table.Rows[0]["Type"]);
+				Application.DoEvents();
+				Assert.Equal(1, grid.VisibleRowCount);
 				((Button)Find(f, typeof(Button), new ArrayList())[0]).PerformClick();
 				Assert.Equal(0, table.Rows.Count);
 			}
