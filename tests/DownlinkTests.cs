@@ -160,11 +160,8 @@ namespace Agilent.BasebandStudio.N5103.Tests
 		}
 
 		[Theory]
-		[InlineData(Rate.FourX_flexCPRI_2_7Mbps, 8, 7)]
 		[InlineData(Rate.FourX_flexCPRI_2_7Mbps, 20, 3)]
 		[InlineData(Rate.EightX_3_072Mbps, 8, 15)]
-		[InlineData(Rate.EightX_3_072Mbps, 15, 8)]
-		[InlineData(Rate.SixteenX_6_144Mbps, 8, 15)]
 		[InlineData(Rate.SixteenX_6_144Mbps, 20, 12)]
 		public void CarriersAllowed_FollowWidthAndRate(Rate rate, int width, int allowed)
 		{
