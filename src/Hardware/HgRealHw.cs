@@ -4,18 +4,16 @@ using System;
 namespace Agilent.BasebandStudio.N5103.Hardware
 {
 	/// <summary>
-	/// Reads and writes the registers and memories of the current instrument. It holds the marker
-	/// offset and trigger correction tables of each SFP and line rate.
+	/// Reads and writes the registers and memories of the current instrument.
 	/// </summary>
 	public partial class HgRealHw : HgController
 	{
-		private uint[][][][][] _markerOffsetLookup;
-		private double[][][][][] _triggerCorrectionLookup;
-
+		/// <summary>
+		/// The marker offset and trigger correction tables are applied by the marker and timing
+		/// measurement controllers, which get the same tables.
+		/// </summary>
 		public HgRealHw(uint[][][][][] markerOffsetLookup, double[][][][][] triggerCorrectionLookup)
 		{
-			_markerOffsetLookup = markerOffsetLookup;
-			_triggerCorrectionLookup = triggerCorrectionLookup;
 		}
 
 		/// <summary>
