@@ -258,8 +258,8 @@ namespace Agilent.BasebandStudio.N5103
     }
 
     /// <summary>
-    /// The order here is the reverse of the other true/false converters: true comes first. The
-    /// label in the same position in m_list must stay paired with it.
+    /// false (signal present) comes before true (loss of signal) in both the values and the
+    /// labels.
     /// </summary>
     public class SfpRXLosBitConverter : EnumTypeConverter
     {
@@ -270,16 +270,14 @@ namespace Agilent.BasebandStudio.N5103
 
         public override System.ComponentModel.TypeConverter.StandardValuesCollection GetStandardValues(System.ComponentModel.ITypeDescriptorContext context)
         {
-            // true is listed first on purpose. Changing it to false, true without also swapping
-            // m_list would swap what the two labels mean.
-            bool[] ret = { true, false };
+            bool[] ret = { false, true };
 
             StandardValuesCollection ret2 = new StandardValuesCollection(ret);
             return ret2;
         }
 
         /// <summary>
-        /// Index 0 is shown for true and index 1 for false, matching the value array above.
+        /// Index 0 is shown for false and index 1 for true, matching the value array above.
         /// </summary>
         private static string[] m_list = { "RX Signal Connected", "RX Signal Lost" };
     }

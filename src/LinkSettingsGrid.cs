@@ -1109,7 +1109,7 @@ namespace Agilent.BasebandStudio.N5103
             }
 
             //referenceclockfrequencysource
-            if (ReferenceFrequencySource == InternalExternalType.Internal)
+            if (ReferenceFrequencySource == InternalExternalType.External)
             {
                 ExternalReferenceFrequencySpec.State = DisplayState.Writeable;
             }

@@ -65,7 +65,7 @@ namespace Agilent.BasebandStudio.N5103
             // These initial values only seed the grid. GetValueProcessing asks the controller
             // again on every read.
             Marker1OutputModeSpec =
-                new PropertySpec("Output Mode", typeof(bool), "Marker 1", "If the output mode is On, marker events will be generated.",
+                new PropertySpec("Output Mode", typeof(MarkerModeType), "Marker 1", "If the output mode is On, marker events will be generated.",
                 _c.Marker1Mode, null, typeof(MarkerModeConverter));
             Marker1EventSpec =
                 new PropertySpec("Marker Event", typeof(MarkerEventType), "Marker 1", markerEventsDescription,
@@ -84,7 +84,7 @@ namespace Agilent.BasebandStudio.N5103
             // GetValueProcessing matches on these exact strings, so renaming either set must keep
             // them distinct and update the switch to match.
             Marker2OutputModeSpec =
-                new PropertySpec("Output Mode ", typeof(bool), "Marker 2", "If the output mode is On, marker events will be generated.",
+                new PropertySpec("Output Mode ", typeof(MarkerModeType), "Marker 2", "If the output mode is On, marker events will be generated.",
                 _c.Marker2Mode, null, typeof(MarkerModeConverter));
             Marker2EventSpec =
                 new PropertySpec("Marker Event ", typeof(MarkerEventType), "Marker 2", markerEventsDescription,
