@@ -367,16 +367,16 @@ namespace Agilent.BasebandStudio.N5103
         }
 
         /// <summary>
-        /// While running, the destination can be changed. StopView locks it again.
+        /// While running, the destination is locked. StopView makes it editable again.
         /// </summary>
         public void PlayView()
         {
-            DestinationSpec.State = DisplayState.enabled;
+            DestinationSpec.State = DisplayState.disabled;
         }
 
         public void StopView()
         {
-            DestinationSpec.State = DisplayState.disabled;
+            DestinationSpec.State = DisplayState.enabled;
         }
 
         /// <summary>

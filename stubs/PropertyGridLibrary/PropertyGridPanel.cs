@@ -81,6 +81,7 @@ namespace Agilent.BasebandStudio.PropertyGridLibrary
 			{
 				index = _specs.Add(spec);
 			}
+			spec.StateChanged += new EventHandler(OnSpecStateChanged);
 			RequestRefresh();
 			return index;
 		}
@@ -96,6 +97,7 @@ namespace Agilent.BasebandStudio.PropertyGridLibrary
 			{
 				_specs.Insert(index, spec);
 			}
+			spec.StateChanged += new EventHandler(OnSpecStateChanged);
 			RequestRefresh();
 		}
 
@@ -104,10 +106,18 @@ namespace Agilent.BasebandStudio.PropertyGridLibrary
 		/// </summary>
 		public void RemoveAt(int index)
 		{
+			PropertySpec spec;
 			lock (_specs.SyncRoot)
 			{
+				spec = (PropertySpec)_specs[index];
 				_specs.RemoveAt(index);
 			}
+			spec.StateChanged -= new EventHandler(OnSpecStateChanged);
+			RequestRefresh();
+		}
+
+		private void OnSpecStateChanged(object sender, EventArgs e)
+		{
 			RequestRefresh();
 		}
 

@@ -122,13 +122,26 @@ namespace Agilent.BasebandStudio.PropertyGridLibrary
 		}
 
 		/// <summary>
-		/// How the row is shown. It may be changed before or after the spec is added.
+		/// How the row is shown. It may be changed before or after the spec is added; a panel
+		/// showing the row shows the new state at once.
 		/// </summary>
 		public DisplayState State
 		{
 			get { return _state; }
-			set { _state = value; }
+			set
+			{
+				if (_state == value)
+					return;
+				_state = value;
+				if (StateChanged != null)
+					StateChanged(this, EventArgs.Empty);
+			}
 		}
+
+		/// <summary>
+		/// Raised when State changes, for the panels that hold the spec.
+		/// </summary>
+		internal event EventHandler StateChanged;
 
 		internal string Category
 		{
