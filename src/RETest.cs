@@ -144,7 +144,11 @@ namespace Agilent.BasebandStudio.N5103
                 sr.Close();
                 try
                 {
-                    // check if it's a valid Cm version number
+                    // check if it's a valid Cm version number; an empty file has no first line
+                    if(temp == null)
+                    {
+                        throw new FormatException("diagnostic.txt is empty.");
+                    }
                     System.Convert.ToUInt16(temp, 10);
                     _cmVersion = temp;
                 }
@@ -569,11 +573,22 @@ namespace Agilent.BasebandStudio.N5103
 
 			_hgController.CurrentN5101A = system.N5101A;
    
+			// In API mode CheckLicense throws on a failed license. The fallback and the rest of the
+			// setup still run, and the exception is thrown again at the end.
+			Exception licenseError = null;
 			if (!system.IsSimulation)
 			{
 				// CheckLicense casts _hgController to HgRealHw, so it must run while the real
 				// controller is still in place.
-				bool retVal = CheckLicense(_hgController.GetHgBarCode());
+				bool retVal = false;
+				try
+				{
+					retVal = CheckLicense(_hgController.GetHgBarCode());
+				}
+				catch(Exception e)
+				{
+					licenseError = e;
+				}
 				if (!retVal)
 				{
 					// On a failed license the real controller is replaced by a simulated one with
@@ -611,6 +626,10 @@ namespace Agilent.BasebandStudio.N5103
 
 			(_system.SystemDetailsAsPropertyBag as N5101A_N5103A_HwSystem_PropertyBag).UpdateSfpDetails();
 
+			if(null != licenseError)
+			{
+				throw licenseError;
+			}
 		}
 
 		/// <summary>
