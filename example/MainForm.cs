@@ -147,6 +147,7 @@ namespace Agilent.BasebandStudio.N5103.Example
 		private void OnDisconnect(object sender, EventArgs e)
 		{
 			_reTest.DisconnectLink();
+			StopViews();
 			_linkSettingsView.ParameterBlockingLink(false);
 			_cmView.ParameterBlockingLink(false);
 		}
