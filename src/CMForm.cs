@@ -92,6 +92,7 @@ namespace Agilent.BasebandStudio.N5103
 			this._textBox.Size = new System.Drawing.Size(492, 573);
 			this._textBox.TabIndex = 0;
 			this._textBox.Text = "No data available.";
+			this._textBox.WordWrap = false;
 			// 
 			// _menuBar
 			// 
