@@ -453,6 +453,12 @@ namespace Agilent.BasebandStudio.N5103.BER
 				}
 				else if(current == BerInternalState.Run)
 				{
+					// In Continuous a complete result stays on show until the next one completes.
+					if(_measurementMode == MeasurementMode.Continuous && _totalBitsBlocks >= _numberOfBitsOrBlocks
+						&& hw.BerTotalCount < _numberOfBitsOrBlocks)
+					{
+						return;
+					}
 					UpdateResult();
 					if(_totalBitsBlocks >= _numberOfBitsOrBlocks)
 					{
