@@ -1,4 +1,4 @@
-// Tests of RETest's own jobs over a simulated N5101A/N5103A system: saved settings, the licence
+// Tests of RETest's own jobs over a simulated two-card system: saved settings, the licence
 // check, start and stop, reset, the link, the correction files, diagnostic mode, the generators,
 // the reload on a new line rate, the C&M capture file and the uplink/timing exclusion.
 using System;

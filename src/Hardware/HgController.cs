@@ -5,7 +5,7 @@ using Agilent.BasebandStudio.N5101A;
 namespace Agilent.BasebandStudio.N5103.Hardware
 {
 	/// <summary>
-	/// Owns the N5101A/N5103A image. Every typed member is written over two primitives: named
+	/// Owns the two-card instrument's image. Every typed member is written over two primitives: named
 	/// register read/write, and block read/write of the playback and capture memories. The
 	/// members each controller needs are in the HgController.*.cs file of that controller.
 	/// </summary>

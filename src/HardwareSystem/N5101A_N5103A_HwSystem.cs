@@ -1,4 +1,4 @@
-// The N5101A/N5103A hardware system the host hands to RETest.
+// The two-card hardware system the host hands to RETest.
 using System;
 using Agilent.BasebandStudio.N5101A;
 using Agilent.BasebandStudio.N5103.Hardware;
@@ -29,7 +29,7 @@ namespace Agilent.BasebandStudio.N5103.HardwareSystem
 	}
 
 	/// <summary>
-	/// The N5101A with its N5103A: simulated, or on an instrument. It holds the hardware
+	/// The two-card instrument, simulated or real. It holds the hardware
 	/// controller RETest made for it and shows the system's details.
 	/// </summary>
 	public class N5101A_N5103A_HwSystem : N5101A_HwSystem

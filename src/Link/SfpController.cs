@@ -1,4 +1,4 @@
-// One SFP cage of the N5103A: the module in it and the SERDES behind it.
+// One SFP cage of the instrument's CPRI card: the module in it and the SERDES behind it.
 using System;
 using System.Xml;
 using Agilent.BasebandStudio.N5103.CommonUtilities;

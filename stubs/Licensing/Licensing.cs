@@ -15,7 +15,7 @@ namespace Agilent.BasebandStudio.Licensing
 		private string _version;
 
 		/// <summary>
-		/// The option (for example "N5120A-109") and its version (for example "1.0").
+		/// The option and its version, as the licensed class names them.
 		/// </summary>
 		public LicensedFeatureAttribute(string feature, string version)
 		{

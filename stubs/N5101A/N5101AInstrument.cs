@@ -1,4 +1,4 @@
-// Stand-in for the host program's N5101A instrument session, which can't be had (nor the
+// Stand-in for the host program's instrument session, which can't be had (nor the
 // instrument). It keeps named registers and memory blocks in memory: what is written reads back,
 // and what was never written reads as zero.
 namespace Agilent.BasebandStudio.N5101A
@@ -7,7 +7,7 @@ namespace Agilent.BasebandStudio.N5101A
 	using System.Collections;
 
 	/// <summary>
-	/// A session on the N5101A with the given bar code, with named registers and memory blocks.
+	/// A session on the instrument with the given bar code, with named registers and memory blocks.
 	/// After Release the session is closed and every access throws.
 	/// </summary>
 	public class N5101AInstrument

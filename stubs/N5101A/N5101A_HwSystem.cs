@@ -1,11 +1,11 @@
-// Stand-in for the host program's N5101A hardware system, which can't be had: it hands out the
-// N5101A instrument of a bar code, or none when the system is simulated.
+// Stand-in for the host program's hardware system, which can't be had: it hands out the
+// instrument of a bar code, or none when the system is simulated.
 namespace Agilent.BasebandStudio.N5101A
 {
 	using Agilent.BasebandStudio.HwSystem;
 
 	/// <summary>
-	/// A hardware system built on one N5101A instrument, named by its bar code.
+	/// A hardware system built on one instrument, named by its bar code.
 	/// </summary>
 	public class N5101A_HwSystem : HardwareSystem
 	{
