@@ -31,6 +31,12 @@ namespace Agilent.BasebandStudio.N5103.Tests
 				Assert.Equal(new string[] {"Simulated System"}, messages);
 				form.OnStop(null, EventArgs.Empty);
 				Assert.False(t.IsPlaying());
+
+				// Link > Disconnect stops the run, and the views leave their running state.
+				form.OnRun(null, EventArgs.Empty);
+				form.Menu.MenuItems[2].MenuItems[1].PerformClick();
+				Assert.False(t.IsPlaying());
+				Assert.True(((TabControl)form.Controls[0]).TabPages[2].Controls[0].Controls["_downlinkTable"].Enabled);
 			}
 			finally
 			{

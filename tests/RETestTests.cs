@@ -128,7 +128,10 @@ namespace Agilent.BasebandStudio.N5103.Tests
 			Assert.Contains("US12345678. Reverting to simulated mode.", LastMessage().MessageText);
 
 			RETest api = NewTest(true);
-			Assert.Throws<InvalidLicenseException>(delegate { api.SetHardwareSystem(new N5101A_N5103A_HwSystem(false, "US12345678")); });
+			N5101A_N5103A_HwSystem refused = new N5101A_N5103A_HwSystem(false, "US12345678");
+			Assert.Throws<InvalidLicenseException>(delegate { api.SetHardwareSystem(refused); });
+			Assert.True(api.IsSimulated());
+			Assert.IsType<HgSimulated>(refused.HgController);
 		}
 
 		[Fact]
@@ -262,6 +265,9 @@ namespace Agilent.BasebandStudio.N5103.Tests
 				t = Simulated();
 				Assert.Equal("1", t.GetCAndMController().ProtocolVersion);
 				Assert.Equal(0, Hg(t).CmProtocolVersion);
+
+				Write("diagnostic.txt", "");
+				Assert.Equal("1", Simulated().GetCAndMController().ProtocolVersion);
 			}
 			finally
 			{

@@ -229,6 +229,43 @@ namespace Agilent.BasebandStudio.N5103.Tests
 		}
 
 		[Fact]
+		public void ContinuousBerKeepsTheLastCompleteResultUntilTheNextCompletes()
+		{
+			HgSimulated hw = new HgSimulated(true);
+			UplinkController uplink = NewUplink(hw);
+			uplink.DestinationType = DestinationTypeEnum.BER;
+			BerController berController = uplink.GetBerController();
+			berController.NumberOfBitsOrBlocks = 500;
+			berController.MeasurementMode = MeasurementMode.Continuous;
+			uplink.GetCurrentDestination().IntermediateStart();
+			hw.WriteRegister("BerDemodSync", 1);
+			WaitFor(berController.GetBerStateMachine(), BerInternalState.Ready);
+			berController.StartBerMeasurement();
+
+			hw.WriteRegister("BerErrorCount", 9);
+			hw.WriteRegister("BerTotalCount", 500);
+			for(int i = 0; i < 300 && berController.TotalBitsBlocks != 500; i++)
+			{
+				Thread.Sleep(10);
+			}
+			// The next measurement has counted 200 of 500: the shown result stays 500/9.
+			hw.WriteRegister("BerTotalCount", 200);
+			hw.WriteRegister("BerErrorCount", 0);
+			Thread.Sleep(500);
+			Assert.Equal(500, berController.TotalBitsBlocks);
+			Assert.Equal(9, berController.ErrorBitsBlocks);
+			Assert.Equal(BerInternalState.Run, berController.GetBerStateMachine().GetState());
+
+			hw.WriteRegister("BerTotalCount", 500);
+			for(int i = 0; i < 300 && berController.ErrorBitsBlocks != 0; i++)
+			{
+				Thread.Sleep(10);
+			}
+			Assert.Equal(PassFail.Pass, berController.PassFailResult);
+			uplink.GetCurrentDestination().IntermediateStop();
+		}
+
+		[Fact]
 		public void BerSettingsAreSavedAndDirtyWithTheUplink()
 		{
 			UplinkController uplink = NewUplink(new HgSimulated(true));

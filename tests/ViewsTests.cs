@@ -96,6 +96,28 @@ namespace Agilent.BasebandStudio.N5103.Tests
 			d.SetValue(bag, value);
 		}
 
+		/// <summary>Whether the row as the PropertyGrid shows it now is read-only.</summary>
+		private static bool ShownReadOnly(Control view, string name)
+		{
+			GridItem item = ((PropertyGrid)Find(view, typeof(PropertyGrid), new ArrayList())[0]).SelectedGridItem;
+			while(item.Parent != null)
+				item = item.Parent;
+			return FindShown(item, name).PropertyDescriptor.IsReadOnly;
+		}
+
+		private static GridItem FindShown(GridItem item, string name)
+		{
+			if(item.PropertyDescriptor != null && item.PropertyDescriptor.Name.EndsWith("/" + name))
+				return item;
+			foreach(GridItem child in item.GridItems)
+			{
+				GridItem found = FindShown(child, name);
+				if(found != null)
+					return found;
+			}
+			return null;
+		}
+
 		private static object Get(Control view, string name)
 		{
 			object bag;
@@ -112,6 +134,25 @@ namespace Agilent.BasebandStudio.N5103.Tests
 			Assert.Equal(LinkType.Passive, Get(v, "Link Type"));
 			// Maximum is stored as amplitude 3.
 			Assert.Equal(3, ((PmcSerdesController)_t.GetLinkController().GetSfp(SfpModuleOption.Sfp1).GetSerdes()).AmplitudeControl);
+		}
+
+		[Fact]
+		public void LinkGridShowsTheExternalReferenceFrequencyAndTheRxLosAsTheirHelpSays()
+		{
+			Control v = Show(new LinkSettingsView(_t));
+			object bag;
+			Set(v, "Reference Frequency Source", InternalExternalType.External);
+			Assert.False(Row(v, "External Reference Frequency", out bag).IsReadOnly);
+			Set(v, "Reference Frequency Source", InternalExternalType.Internal);
+			Assert.Throws<ArgumentException>(delegate { Row(v, "External Reference Frequency", out bag); });
+
+			HgController hw = _t.GetHardwareSystem().HgController;
+			hw.WriteRegister("Sfp1Present", 1);
+			hw.WriteMemory("Sfp1Eeprom", 65, new uint[] {0x1A});
+			hw.WriteRegister("Sfp1RxLos", 1);
+			_t.GetLinkController().HWStatusUpdate();
+			PropertyDescriptor rxLos = Row(v, "RX LOS", out bag);
+			Assert.Equal("RX Signal Lost", rxLos.Converter.ConvertToString(rxLos.GetValue(bag)));
 		}
 
 		[Fact]
@@ -155,6 +196,18 @@ namespace Agilent.BasebandStudio.N5103.Tests
 		}
 
 		[Fact]
+		public void UplinkViewLocksTheDestinationWhileRunningAndShowsItAtOnce()
+		{
+			UplinkView v = (UplinkView)Show(new UplinkView(_t));
+			v.PlayView();
+			Application.DoEvents();
+			Assert.True(ShownReadOnly(v, "Destination"));
+			v.StopView();
+			Application.DoEvents();
+			Assert.False(ShownReadOnly(v, "Destination"));
+		}
+
+		[Fact]
 		public void BerGridClampsAndParsesAndOffersBerAloneOnTheDpdch()
 		{
 			Control v = Show(new BerView(_t));
@@ -184,7 +237,9 @@ namespace Agilent.BasebandStudio.N5103.Tests
 		public void MarkersViewTurnsTheOutputOnAndLimitsTheOffset()
 		{
 			Control v = Show(new MarkersView(_t));
-			// The spec says bool but the setter casts to MarkerModeType: the row's list must offer that.
+			object bag;
+			// A bool row would be toggled as a bool by the grid; it holds a MarkerModeType.
+			Assert.Equal(typeof(MarkerModeType), Row(v, "Output Mode", out bag).PropertyType);
 			Set(v, "Output Mode", MarkerModeType.On);
 			Set(v, "Timing Offset (TC/32)", "-1");
 			Assert.Single(_messages);
