@@ -280,8 +280,9 @@ namespace Agilent.BasebandStudio.N5103
         #region Model Changed Handler
         /// <summary>
         /// Runs on every model change. Only result and measurement-mode changes trigger Refresh,
-        /// but the two type swaps and the trigger-delay coupling below run on every event. This
-        /// keeps the choice lists and delay state following the controller, whoever changed it.
+        /// but the two type swaps run on every event, and the trigger-delay coupling on every event
+        /// while the sync mode is editable. This keeps the choice lists and delay state following
+        /// the controller, whoever changed it.
         /// </summary>
         private void OnBerModelChanged(object sender, EventArgs e)
         {
@@ -333,7 +334,10 @@ namespace Agilent.BasebandStudio.N5103
             }
 
             // Called last so the delay field's state reflects the mode as it is after this change.
-            DisplayStateCouplingOfFrameTriggerDelay();
+            // Only while the sync mode is editable: the ready and running views keep the delay locked.
+            if (FrameSyncModeSpec.State == DisplayState.ReadWrite) {
+                DisplayStateCouplingOfFrameTriggerDelay();
+            }
         }
         #endregion
 

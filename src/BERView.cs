@@ -157,7 +157,9 @@ namespace Agilent.BasebandStudio.N5103
 
 					//method to draw grid when BER measurment is going on
 					_berGrid.BerRunningView();
-					_berButtonPanel.EnableButtons(true);
+					// Run allows stopping but not a second start.
+					_berButtonPanel.StartButtonEnabled=false;
+					_berButtonPanel.StopButtonEnabled=true;
 					break;
 			
 			}
