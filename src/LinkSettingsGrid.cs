@@ -1130,7 +1130,8 @@ namespace Agilent.BasebandStudio.N5103
             if (SfpModule == SfpModuleOption.Sfp1)
             {
                 Serdes1Spec.State = DisplayState.Writeable;
-                Serdes1LineBitRateSpec.State = DisplayState.Writeable;
+                // While ParameterBlockingLink holds the SFP selection read-only, the bit rate stays so too.
+                Serdes1LineBitRateSpec.State = SFPModuleSpec.State;
                 PreEmphasisSpec.State = DisplayState.Writeable;
                 // This is called after PreEmphasisSpec.State is assigned, because
                 // UpdatePreEmpHighCurrentDisplay reads that state to decide whether to hide or
@@ -1197,7 +1198,7 @@ namespace Agilent.BasebandStudio.N5103
             if (SfpModule == SfpModuleOption.Sfp2)
             {
                 Serdes2Spec.State = DisplayState.Writeable;
-                Serdes2LineBitRateSpec.State = DisplayState.Writeable;
+                Serdes2LineBitRateSpec.State = SFPModuleSpec.State;
                 Serdes2InternalLoopbackModeSpec.State = DisplayState.Writeable;
 
                 // SERDES RX LOS is shown only while a module is present.
