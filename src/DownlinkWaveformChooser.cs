@@ -234,7 +234,7 @@ namespace Agilent.BasebandStudio.N5103
 			Hide();
 			DialogResult = DialogResult.OK;
 
-			if(_fileName!=null)
+			if(_fileName!=null && _fileName.Length>0)
 			{
 				// A new waveform object replaces the old one even when the file name is unchanged.
 				// Listeners get the carrier as sender and no event arguments.
