@@ -853,16 +853,23 @@ namespace Agilent.BasebandStudio.N5103
 			{
                 Console.WriteLine(e.Message + "." + e.InnerException);
 				_messageMonitorModel.PostMessage(new Message(e.Source, e.Message, DateTime.Now, MessageType.ERROR));
-				// These loops spin without sleeping and leave only once the head operation of each
-				// queue has completed.
+				// Each completed capture is ended; when the head does not complete within about
+				// 200 ms, every queued capture is cancelled.
 				while(_asrUplink.Count > 0)
 				{
 					if(((IAsyncResult)_asrUplink.Peek()).IsCompleted)
 					{
 						_iAsyncResult = (IAsyncResult)_asrUplink.Dequeue();
+						_uplinkController.EndCaptureData(_iAsyncResult);
+					}
+					else
+					{
+						this.CleanupCaptureIAsyncOperations();
 					}
 				}
 
+				// This loop spins without sleeping and leaves only once the head operation of the
+				// queue has completed.
 				while(_asrCmDownlink.Count > 0)
 				{
 					if(((IAsyncResult)_asrCmDownlink.Peek()).IsCompleted)
@@ -1404,11 +1411,12 @@ namespace Agilent.BasebandStudio.N5103
 				}
 			}
 
+			System.IO.StreamReader myFile = null;
 			try
 			{
 				// Converts nanoseconds to seconds, so a cell of 12.5 is stored as 1.25e-8.
 				double factor = Math.Pow(10.0, -9);
-				System.IO.StreamReader myFile = new System.IO.StreamReader(fname);
+				myFile = new System.IO.StreamReader(fname);
 				// first line
 				string temp1 = myFile.ReadLine();
 				char[] splitter = {','};
@@ -1447,6 +1455,13 @@ namespace Agilent.BasebandStudio.N5103
 			catch(Exception e)
 			{
 				throw e;
+			}
+			finally
+			{
+				if(myFile != null)
+				{
+					myFile.Close();
+				}
 			}
 
 		}
@@ -1547,9 +1562,10 @@ namespace Agilent.BasebandStudio.N5103
             temp[1][1] = new uint[10];
             temp[1][2] = new uint[10];
 
+            System.IO.StreamReader myFile = null;
             try
             {
-                System.IO.StreamReader myFile = new System.IO.StreamReader(fname);
+                myFile = new System.IO.StreamReader(fname);
                 // first line
                 string myLine = myFile.ReadLine();
                 myLine = myFile.ReadLine();
@@ -1578,6 +1594,13 @@ namespace Agilent.BasebandStudio.N5103
             catch(Exception e)
             {
                 throw e;
+            }
+            finally
+            {
+                if(myFile != null)
+                {
+                    myFile.Close();
+                }
             }
 
         }
