@@ -62,6 +62,7 @@ namespace Agilent.BasebandStudio.N5103
 		/// </summary>
 		public void DisposeMe()
 		{
+			_cmController.GetCAndMReceivedModel().OnModelChanged-=new ModelChangedHandler(UpdateCAndMDisplay);
 			// Disposes through the base class directly, because this form's own Dispose override
 			// does nothing.
 			base.Dispose(true);

@@ -81,6 +81,8 @@ namespace Agilent.BasebandStudio.N5103
 				{
 					components.Dispose();
 				}
+				_reTest.GetCAndMController().OnCAndMSendCompleted -= new CAndM.CAndMSendCompletedHandler(this.OnCAndMSendCompleted);
+				_reTest.GetCAndMController().CAndMReceiveActiveChanged -= new CAndM.CAndMReceiveActiveChangedHandler(CAndMReceiveActiveChanged);
 				if (_cmForm != null)
 				{
 					// DisposeMe lets the controller's model release this form's displayer before
@@ -209,10 +211,15 @@ namespace Agilent.BasebandStudio.N5103
 					{
 						//Stop the status monitors from disrupting chatter protection!
 						_reTest.HwStatusThreadHoldoff(true);
-						// If ReceiveCAndM throws, the holdoff(false) below is skipped and the hold
-						// stays on.
-						_reTest.GetCAndMController().ReceiveCAndM();
-						_reTest.HwStatusThreadHoldoff(false);
+						// The hold is released also when ReceiveCAndM throws.
+						try
+						{
+							_reTest.GetCAndMController().ReceiveCAndM();
+						}
+						finally
+						{
+							_reTest.HwStatusThreadHoldoff(false);
+						}
 					}
 				}
 			}

@@ -106,6 +106,7 @@ namespace Agilent.BasebandStudio.N5103
 		/// </summary>
 		public void DisposeMe()
 		{
+			_model.OnModelChanged -=new ModelChangedHandler(UpdateMessageWindow);
 			if (components != null) 
 			{
 				components.Dispose();

@@ -33,6 +33,7 @@ namespace Agilent.BasebandStudio.N5103
 
 		public void DisposeMe()
 		{
+			_model.OnModelChanged -= new ModelChangedHandler(OnStatusModelChanged);
 			if (components != null)
 			{
 				components.Dispose();
