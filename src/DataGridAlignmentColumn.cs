@@ -235,6 +235,8 @@ namespace Agilent.BasebandStudio.N5103
 
 			g.FillRectangle(b, bounds);
 			g.DrawString(str, this.DataGridTableStyle.DataGrid.Font, s, bounds);
+			b.Dispose();
+			s.Dispose();
 		}
 		/// <summary>
 		/// The overload the grid paints cells with; Mono's base implementation draws nothing.

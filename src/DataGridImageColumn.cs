@@ -126,11 +126,13 @@ namespace Agilent.BasebandStudio.N5103
                 // a 16 px image gives an offset of (40 - 16) >> 1 = 12. If the image is wider than
                 // the cell, the offset is negative and the image overhangs to the left.
                 g.DrawImage(_bmp, Bounds.X + ((Bounds.Width - _bmp.Width) >> 1), Bounds.Y, _bmp.Width, _bmp.Height);
+                _bmp.Dispose();
             }
             else
             {
                 g.FillRectangle(b, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
             }
+            b.Dispose();
 
             return;
         }
@@ -156,11 +158,13 @@ namespace Agilent.BasebandStudio.N5103
                 // paint backgroud first
                 g.FillRectangle(b, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
                 g.DrawImage(_bmp, Bounds.X + ((Bounds.Width - _bmp.Width) >> 1), Bounds.Y, _bmp.Width, _bmp.Height);
+                _bmp.Dispose();
             }
             else
             {
                 g.FillRectangle(b, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
             }
+            b.Dispose();
             return;
         }
 
@@ -187,6 +191,7 @@ namespace Agilent.BasebandStudio.N5103
                 // paint backgroud first
                 g.FillRectangle(BackBrush, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
                 g.DrawImage(_bmp, Bounds.X + ((Bounds.Width - _bmp.Width) >> 1), Bounds.Y, _bmp.Width, _bmp.Height);
+                _bmp.Dispose();
             }
             else
             {
