@@ -13,6 +13,7 @@ using Agilent.BasebandStudio.N5103.Downlink;
 using Agilent.BasebandStudio.N5103.Hardware;
 using Agilent.BasebandStudio.N5103.HardwareSystem;
 using Agilent.BasebandStudio.N5103.Link;
+using Agilent.BasebandStudio.N5103.Uplink;
 using Xunit;
 
 namespace Agilent.BasebandStudio.N5103.Tests
@@ -156,6 +157,18 @@ namespace Agilent.BasebandStudio.N5103.Tests
 		}
 
 		[Fact]
+		public void LinkGridKeepsTheBlockedBitRateReadOnlyWhenTheDisplayIsUpdated()
+		{
+			LinkSettingsView v = (LinkSettingsView)Show(new LinkSettingsView(_t));
+			v.ParameterBlockingLink(true);
+			v.UpdateDisplay();
+			object bag;
+			Assert.True(Row(v, "Line Bit Rate", out bag).IsReadOnly);
+			v.ParameterBlockingLink(false);
+			Assert.False(Row(v, "Line Bit Rate", out bag).IsReadOnly);
+		}
+
+		[Fact]
 		public void CMGridClampsTheHyperframeAndPostsARefusedPattern()
 		{
 			Control v = Show(new CMView(_t));
@@ -222,6 +235,31 @@ namespace Agilent.BasebandStudio.N5103.Tests
 			// On the DPDCH the list offers BER alone, so BLER cannot be chosen.
 			object bag;
 			Assert.Equal(1, Row(v, "Measurement Type", out bag).Converter.GetStandardValues().Count);
+		}
+
+		[Fact]
+		public void BerGridKeepsTheManualTriggerDelayLockedWhileReady()
+		{
+			Control v = Show(new BerView(_t));
+			Set(v, "Frame Synchronization Mode", FrameSynchronizationMode.Manual);
+			Assert.False(ShownReadOnly(v, "Frame Trigger Delay"));
+			UplinkController uplink = _t.GetUplinkController();
+			uplink.DestinationType = DestinationTypeEnum.BER;
+			uplink.GetCurrentDestination().IntermediateStart();
+			_t.GetHardwareSystem().HgController.WriteRegister("BerDemodSync", 1);
+			BerStateMachine machine = uplink.GetBerController().GetBerStateMachine();
+			for(int i = 0; i < 300 && machine.GetState() != BerInternalState.Ready; i++)
+			{
+				System.Threading.Thread.Sleep(10);
+				Application.DoEvents();
+			}
+			Application.DoEvents();
+			Assert.Equal(BerInternalState.Ready, machine.GetState());
+			// The limit stays editable in Ready; its change must not unlock the delay.
+			Set(v, "Pass/Fail Limit", "0.01");
+			Application.DoEvents();
+			Assert.True(ShownReadOnly(v, "Frame Trigger Delay"));
+			uplink.GetCurrentDestination().IntermediateStop();
 		}
 
 		[Fact]
@@ -302,6 +340,25 @@ namespace Agilent.BasebandStudio.N5103.Tests
 				TextBoxBase box = (TextBoxBase)Find(f, typeof(TextBoxBase), new ArrayList())[0];
 				Assert.NotEmpty(received);
 				Assert.Equal(received, box.Lines);
+			}
+			finally
+			{
+				f.DisposeMe();
+			}
+		}
+
+		[Fact]
+		public void WaveformChooserOkWithNoFileLeavesTheCarrierWithoutAWaveform()
+		{
+			DownlinkWaveformChooser f = new DownlinkWaveformChooser(_t.GetDownlinkController(), 1);
+			try
+			{
+				f.Show();
+				Application.DoEvents();
+				foreach(Button b in Find(f, typeof(Button), new ArrayList()))
+					if(b.Text == "OK")
+						b.PerformClick();
+				Assert.Null(_t.GetDownlinkController().GetCarrier(1).WaveformData);
 			}
 			finally
 			{
