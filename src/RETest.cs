@@ -533,7 +533,7 @@ namespace Agilent.BasebandStudio.N5103
 				this._hgController.CurrentN5101A.Release();
 			}
 
-			this._hgController.CurrentN5101A = ((N5101A_HwSystem)this._system).N5101A;
+			this._hgController.CurrentN5101A = this._system.N5101A;
 			
 			PostLoad();
 		}
@@ -1136,8 +1136,7 @@ namespace Agilent.BasebandStudio.N5103
 			if(this._allowDiagnostic)
 			{
 				_hgController.CmProtocolVersion = Convert.ToUInt16(this._cmVersion, 10);
-				ushort tempVal = _hgController.CmProtocolVersion;
-				_cAndMController.ProtocolVersion = Convert.ToString(tempVal);
+				_cAndMController.ProtocolVersion = Convert.ToString(_hgController.CmProtocolVersion);
 			}
 
 		}
@@ -1418,25 +1417,25 @@ namespace Agilent.BasebandStudio.N5103
 				double factor = Math.Pow(10.0, -9);
 				myFile = new System.IO.StreamReader(fname);
 				// first line
-				string temp1 = myFile.ReadLine();
+				myFile.ReadLine();
 				char[] splitter = {','};
-				string temp2 = myFile.ReadLine(); // second line
-				string temp3 = myFile.ReadLine(); // third line
-				string temp4 = myFile.ReadLine(); // fourth line
-				string temp5 = myFile.ReadLine(); // fifth line
+				string waveform1OutLine = myFile.ReadLine(); // second line
+				string waveform2OutLine = myFile.ReadLine(); // third line
+				string sfp1Line = myFile.ReadLine(); // fourth line
+				string sfp2Line = myFile.ReadLine(); // fifth line
 				myFile.ReadLine(); // sixth line
 				// Double.Parse follows the current culture, so a comma decimal separator would
 				// change how these cells read.
-				string[] parsedLine = temp2.Split(splitter);
+				string[] parsedLine = waveform1OutLine.Split(splitter);
 				this._triggerDelayTable[(int)whichSfp][(int)rate][(int)N5103_N5101A_CableID.TrigPortWaveform1Out][0] = System.Double.Parse(parsedLine[3]) * factor;
 				this._triggerDelayTable[(int)whichSfp][(int)rate][(int)N5103_N5101A_CableID.TrigPortWaveform1Out][1] = System.Double.Parse(parsedLine[4]) * factor;
-				parsedLine = temp3.Split(splitter);
+				parsedLine = waveform2OutLine.Split(splitter);
 				this._triggerDelayTable[(int)whichSfp][(int)rate][(int)N5103_N5101A_CableID.TrigPortWaveform2Out][0] = System.Double.Parse(parsedLine[3]) * factor;
 				this._triggerDelayTable[(int)whichSfp][(int)rate][(int)N5103_N5101A_CableID.TrigPortWaveform2Out][1] = System.Double.Parse(parsedLine[4]) * factor;
-				parsedLine = temp4.Split(splitter);
+				parsedLine = sfp1Line.Split(splitter);
 				this._triggerDelayTable[(int)whichSfp][(int)rate][(int)N5103_N5101A_CableID.TrigPortSfp1][0] = System.Double.Parse(parsedLine[3]) * factor;
 				this._triggerDelayTable[(int)whichSfp][(int)rate][(int)N5103_N5101A_CableID.TrigPortSfp1][1] = System.Double.Parse(parsedLine[4]) * factor;
-				parsedLine = temp5.Split(splitter);
+				parsedLine = sfp2Line.Split(splitter);
 				this._triggerDelayTable[(int)whichSfp][(int)rate][(int)N5103_N5101A_CableID.TrigPortSfp2][0] = System.Double.Parse(parsedLine[3]) * factor;
 				this._triggerDelayTable[(int)whichSfp][(int)rate][(int)N5103_N5101A_CableID.TrigPortSfp2][1] = System.Double.Parse(parsedLine[4]) * factor;
 
@@ -2395,7 +2394,7 @@ namespace Agilent.BasebandStudio.N5103
 							for(int slot = 0; slot < 256; slot++)
 							{
 								bw.Write(zero);
-								bw.Write(Convert.ToByte(bphase));
+								bw.Write(bphase);
 								bw.Write(zero);
 								bw.Write(bfile);
 							}					
@@ -2495,13 +2494,13 @@ namespace Agilent.BasebandStudio.N5103
 				BinaryWriter bw = new BinaryWriter(myfs);
 				byte[] wordPerSlot = null;
 				int wordSize = 1;
-				int ss100 = 16;
+				int wordsPerBasicFrame = FrameBuilder.FrameBuilder.WORDS_PER_BASIC_FRAME;
 
 				if(r == Rate.FourX_flexCPRI_2_7Mbps)
 				{
 					wordSize = 1;
-					wordPerSlot = new byte[ss100];
-					for(int i = 0; i < ss100; i++)
+					wordPerSlot = new byte[wordsPerBasicFrame];
+					for(int i = 0; i < wordsPerBasicFrame; i++)
 					{
 						wordPerSlot[i] = Convert.ToByte(i);
 					}
@@ -2509,9 +2508,9 @@ namespace Agilent.BasebandStudio.N5103
 				else if(r == Rate.EightX_3_072Mbps)
 				{
 					wordSize = 2;
-					wordPerSlot = new byte[2*ss100];
+					wordPerSlot = new byte[2*wordsPerBasicFrame];
 					int counter = 0;
-					for(int i = 0; i < ss100; i++)
+					for(int i = 0; i < wordsPerBasicFrame; i++)
 					{
 						wordPerSlot[counter++] = Convert.ToByte(i);
 						wordPerSlot[counter++] = Convert.ToByte(i);
@@ -2520,9 +2519,9 @@ namespace Agilent.BasebandStudio.N5103
 				else if(r == Rate.SixteenX_6_144Mbps)
 				{
 					wordSize = 4;
-					wordPerSlot = new byte[4*ss100];
+					wordPerSlot = new byte[4*wordsPerBasicFrame];
 					int counter = 0;
-					for(int i = 0; i < ss100; i++)
+					for(int i = 0; i < wordsPerBasicFrame; i++)
 					{
 						wordPerSlot[counter++] = Convert.ToByte(i);
 						wordPerSlot[counter++] = Convert.ToByte(i);
@@ -2531,7 +2530,7 @@ namespace Agilent.BasebandStudio.N5103
 					}							
 				}
 				int numSlots = n*256*150;
-				byte[] image = new byte[wordSize*ss100*numSlots];
+				byte[] image = new byte[wordSize*wordsPerBasicFrame*numSlots];
 
 				int counter2 = 0;
 				for(int i=0; i < numSlots; i++)
