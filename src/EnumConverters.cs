@@ -25,8 +25,7 @@ namespace Agilent.BasebandStudio.N5103
             // Must stay in the same order as m_list, from reset through active mode.
             LinkSetupState[] ret = { LinkSetupState.Reset, LinkSetupState.L1Sync, LinkSetupState.ProtocolSetup, LinkSetupState.L2Setup, LinkSetupState.PassiveMode, LinkSetupState.ActiveMode };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         /// <summary>
@@ -106,8 +105,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             SfpModuleOption[] ret = { SfpModuleOption.Sfp1, SfpModuleOption.Sfp2 };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "SFP #1", "SFP #2" };
@@ -128,8 +126,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             bool[] ret = { false, true };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "Disabled", "Enabled" };
@@ -149,8 +146,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             RateOption[] ret = { RateOption.Full, RateOption.Reduced };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "Full", "Reduced" };
@@ -170,8 +166,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             bool[] ret = { false, true };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "Disconnected", "Connected" };
@@ -192,8 +187,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             PmcBitRate[] ret = { PmcBitRate.Mbps1228_8, PmcBitRate.Mbps2457_6 };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "1228.8 Mbit/s", "2457.6 Mbit/s" };
@@ -250,8 +244,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             TlkBitRate[] ret = { TlkBitRate.Mbps614_4, TlkBitRate.Mbps1228_8 };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "614.4 Mbit/s", "1228.8 Mbit/s" };
@@ -272,8 +265,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             bool[] ret = { false, true };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         /// <summary>
@@ -296,8 +288,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             Loopback[] ret = { Loopback.Off, Loopback.On };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "Off", "On" };
@@ -315,8 +306,7 @@ namespace Agilent.BasebandStudio.N5103
             // Four pre-emphasis levels, matched in order to the four XAUI labels.
             PreEmphasis[] ret = { PreEmphasis.XAUI46, PreEmphasis.XAUI56, PreEmphasis.XAUI66, PreEmphasis.XAUI76 };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "XAUI with 1/0.46", "XAUI with 1/0.56", "XAUI with 1/0.66", "XAUI with 1/0.76" };
@@ -334,8 +324,7 @@ namespace Agilent.BasebandStudio.N5103
             // None, Low, High, in the same order as m_list.
             Equalization[] ret = { Equalization.None, Equalization.Low, Equalization.High };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "None", "Low", "High" };
@@ -353,8 +342,7 @@ namespace Agilent.BasebandStudio.N5103
             // Minimum, Intermediate, Maximum, matched in order to the swing labels.
             HighCurrent[] ret = { HighCurrent.Minimum, HighCurrent.Intermediate, HighCurrent.Maximum };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "Minimum Swing", "Intermediate Swing", "Maximum swing XAUI Compatible" };
@@ -374,8 +362,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             bool[] ret = { false, true };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "Normal", "Fault" };
@@ -395,8 +382,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             InternalExternalType[] ret = { InternalExternalType.External, InternalExternalType.Internal };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "External", "Internal" };
@@ -420,8 +406,7 @@ namespace Agilent.BasebandStudio.N5103
                                                ReferenceFrequencyOption.Freq13_0000Mhz, ReferenceFrequencyOption.Freq19_200000Mhz, ReferenceFrequencyOption.Freq19_6608Mhz,
                                                ReferenceFrequencyOption.Freq30_7200Mhz, ReferenceFrequencyOption.Freq38_4000Mhz, ReferenceFrequencyOption.Freq40_0000Mhz};
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         /// <summary>
@@ -446,8 +431,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             bool[] ret = { false, true };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "Unlocked", "Locked" };
@@ -467,8 +451,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             BitRateAdjustment[] ret = { BitRateAdjustment.Auto, BitRateAdjustment.Manual };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
         private static string[] m_list = { "Auto", "Manual" };
     }
@@ -488,8 +471,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             CAndMChannel[] ret = { CAndMChannel.Hdlc, CAndMChannel.Ethernet };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "HDLC", "Ethernet" };
@@ -510,8 +492,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             DPDCHDataType[] ret = {DPDCHDataType.Pn9, DPDCHDataType.Rmc122Kbps };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "PN9", "RMC 12.2kbps" };
@@ -549,8 +530,7 @@ namespace Agilent.BasebandStudio.N5103
             TriggerSource[] ret = { TriggerSource.ExtTrig1, TriggerSource.ExtTrig2, TriggerSource.RfPulse, TriggerSource.TxSyncStrobe, TriggerSource.DlBasicFrame,
                                     TriggerSource.DlHyperFrame, TriggerSource.DlNodeBFrame, TriggerSource.RxSyncStrobe, TriggerSource.UlBasicFrame, TriggerSource.UlHyperFrame,
                                     TriggerSource.UlNodeBFrame};
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         /// <summary>
@@ -590,8 +570,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             CmUplinkTriggerModeOption[] ret = { CmUplinkTriggerModeOption.Immediate, CmUplinkTriggerModeOption.PatternBased};
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "Immediate", "Pattern Based"  };
@@ -624,8 +603,7 @@ namespace Agilent.BasebandStudio.N5103
         {
             bool[] ret = { false, true };
 
-            StandardValuesCollection ret2 = new StandardValuesCollection(ret);
-            return ret2;
+            return new StandardValuesCollection(ret);
         }
 
         private static string[] m_list = { "None", "Capture C&M" };

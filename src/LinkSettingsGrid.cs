@@ -405,8 +405,7 @@ namespace Agilent.BasebandStudio.N5103
             if (e is SfpEventArgs)
             {
                 SfpEventArgs args = e as SfpEventArgs;
-                SfpParam sp = args.ParamChanged;
-                if (sp == SfpParam.Option)
+                if (args.ParamChanged == SfpParam.Option)
                 {
                     UpdateSfpModuleDisplay();
                     Refresh();
