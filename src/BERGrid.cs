@@ -290,7 +290,7 @@ namespace Agilent.BasebandStudio.N5103
             // Non-BER event args skip the refresh but still reach the coupling code below.
             if (e is BerEventArgs)
             {
-                BerParam paramName = (e as BerEventArgs).ParamChanged; ;
+                BerParam paramName = (e as BerEventArgs).ParamChanged;
 
                 if (paramName == BerParam.BerTotalBitsBlocks ||
                     paramName == BerParam.BerErrorBitsBlocks ||
@@ -656,7 +656,7 @@ namespace Agilent.BasebandStudio.N5103
         private int ScramblingCode
         {
             get { return _c.ScramblingCode; }
-            set { _c.ScramblingCode = RoundToLimit(value, (16777215), (0)); }
+            set { _c.ScramblingCode = RoundToLimit(value, 16777215, 0); }
         }
 
         /// <summary>

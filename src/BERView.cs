@@ -27,7 +27,7 @@ namespace Agilent.BasebandStudio.N5103
 			_berButtonPanel.BERButtonPressed+= new BERButtonPressedEventHandler(OnBERButtonPressed);
 			// The buttons stay disabled until the state machine reports Ready or Run.
 			this._berButtonPanel.EnableButtons(false);
-			_reTest.GetUplinkController().GetBerController().GetBerStateMachine().BERStateChanged += new Agilent.BasebandStudio.N5103.BER.BERStateChangedEventHandler(On_BERStateChanged);
+			_reTest.GetUplinkController().GetBerController().GetBerStateMachine().BERStateChanged += new Agilent.BasebandStudio.N5103.BER.BERStateChangedEventHandler(OnBERStateChanged);
 			
 		}
 		
@@ -116,13 +116,13 @@ namespace Agilent.BasebandStudio.N5103
 			}
 		}		
 
-		private void On_BERStateChanged(object sender, System.EventArgs e)
+		private void OnBERStateChanged(object sender, System.EventArgs e)
 		{
 			// The current state is read from the state machine, since the event arguments carry
 			// none.
-			BerStateMachine berState= _reTest.GetUplinkController().GetBerController().GetBerStateMachine();
+			BerStateMachine berStateMachine= _reTest.GetUplinkController().GetBerController().GetBerStateMachine();
 
-			switch(berState.GetState())
+			switch(berStateMachine.GetState())
 			{
 				case BerInternalState.OutOfSync :
 					_berGrid.BerOutOfSyncView();
@@ -133,7 +133,7 @@ namespace Agilent.BasebandStudio.N5103
 
 					// In Sync the grid shows ready only once sync is requested, and the buttons
 					// stay disabled either way.
-					if(berState.SyncRequest)
+					if(berStateMachine.SyncRequest)
 					{
 						_berGrid.BerReadyView();
 					}

@@ -143,7 +143,7 @@ namespace Agilent.BasebandStudio.N5103
 			this.Menu = this._menuBar;
 			this.Name = "CMForm";
 			this.Text = "CMForm";
-			this.Closing+=new System.ComponentModel.CancelEventHandler(FormClosing_Clicked);
+			this.Closing+=new System.ComponentModel.CancelEventHandler(CMForm_Closing);
 			this.ResumeLayout(false);
 		}
 	
@@ -185,7 +185,7 @@ namespace Agilent.BasebandStudio.N5103
 			}
 		}
 
-		private void FormClosing_Clicked(object sender, System.ComponentModel.CancelEventArgs e)
+		private void CMForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
 			this.Hide();	
 		}

@@ -29,10 +29,10 @@ namespace Agilent.BasebandStudio.N5103
 							  _hdlcCommandSpec,
 							  _startingHfnSpec,
 							  _vendorSpecificDataSpec,
-							  _uplinkNumUmtsFrames,
+							  _uplinkNumUmtsFramesSpec,
 							  _uplinkTriggerModeSpec,
 							  _uplinkTriggerPatternSpec,
-							  _uplinkTxResponsespec,
+							  _uplinkTxResponseSpec,
 							  _uplinkRxTimeoutSpec;
 
 		/// <summary>
@@ -123,8 +123,8 @@ namespace Agilent.BasebandStudio.N5103
 														 typeof(System.ComponentModel.StringConverter));
 			// The value is a ushort, so SetValueProcessing unboxes it with (ushort) and a boxed
 			// value of any other type throws InvalidCastException.
-			_uplinkNumUmtsFrames      = new PropertySpec("Number of UMTS frames",        typeof(ushort),      s3, m11, _c.CaptureNumberUmtsFrames);
-			_uplinkTxResponsespec     = new PropertySpec("Response to C&M Send",         typeof(bool),        s3, m12, _c.CaptureTxResponse, null, typeof(CmTxRespConverter));
+			_uplinkNumUmtsFramesSpec      = new PropertySpec("Number of UMTS frames",        typeof(ushort),      s3, m11, _c.CaptureNumberUmtsFrames);
+			_uplinkTxResponseSpec     = new PropertySpec("Response to C&M Send",         typeof(bool),        s3, m12, _c.CaptureTxResponse, null, typeof(CmTxRespConverter));
             _uplinkRxTimeoutSpec      = new PropertySpec("Response Timeout (ms)",        typeof(uint),        s3, m13, _c.CaptureTimeout);
 
 			// add property specs; 
@@ -139,11 +139,11 @@ namespace Agilent.BasebandStudio.N5103
 
 			// The uplink specs are added in a different order from their declaration, and this
 			// order is the one the grid shows within the section.
-			Add( _uplinkTxResponsespec );
+			Add( _uplinkTxResponseSpec );
 			Add( _uplinkTriggerModeSpec );
 			Add (_uplinkRxTimeoutSpec);
 			Add( _uplinkTriggerPatternSpec );
-			Add( _uplinkNumUmtsFrames );
+			Add( _uplinkNumUmtsFramesSpec );
 
 
 			// the protocol version and the achieved HDLC bit rate are read only
@@ -287,11 +287,11 @@ namespace Agilent.BasebandStudio.N5103
 			{
 				e.Value = this.TriggerPattern;
 			}
-			else if ( e.Property == this._uplinkNumUmtsFrames )
+			else if ( e.Property == this._uplinkNumUmtsFramesSpec )
 			{
 				e.Value = this.CaptureNumberUmtsFrames;
 			}
-			else if( e.Property == _uplinkTxResponsespec )
+			else if( e.Property == _uplinkTxResponseSpec )
 			{
 				e.Value = this.CaptureTxResponse;
 			}
@@ -354,13 +354,13 @@ namespace Agilent.BasebandStudio.N5103
 				{
 					this.TriggerPattern = (string)e.Value;
 				}
-				else if ( e.Property == this._uplinkNumUmtsFrames )
+				else if ( e.Property == this._uplinkNumUmtsFramesSpec )
 				{
 						// This is a direct unbox, so it throws if the grid passes an int or a
 						// string. That exception lands in the catch below.
 						this.CaptureNumberUmtsFrames = (ushort)e.Value;
 				}
-				else if( e.Property == _uplinkTxResponsespec )
+				else if( e.Property == _uplinkTxResponseSpec )
 				{
 					this.CaptureTxResponse = Convert.ToBoolean( e.Value );
 				}
@@ -416,8 +416,7 @@ namespace Agilent.BasebandStudio.N5103
 		
 			get
 			{
-				double bps = _c.HdlcBitRateAchieved;
-				return this.ConvertToHdlcRateEnum( bps );
+				return this.ConvertToHdlcRateEnum( _c.HdlcBitRateAchieved );
 			}
 		}
 
