@@ -198,8 +198,8 @@ namespace Agilent.BasebandStudio.N5103
 		private void OnTableColumnChanged(object sender, DataColumnChangeEventArgs e)
 		{
 			// The carrier is found from the AxC cell, not the row position.
-			int row = (int)e.Row[_carrierColumn];
-			ACData data = _c.GetCarrier(row);
+			int carrierID = (int)e.Row[_carrierColumn];
+			ACData data = _c.GetCarrier(carrierID);
 			try
 			{
 				if ( e.Column == _wColumn )
@@ -216,8 +216,7 @@ namespace Agilent.BasebandStudio.N5103
 				}
 				else if ( e.Column == _isEnabledColumn )
 				{
-					bool isEnabled = (bool)e.Row[_isEnabledColumn];
-					data.IsEnabled = isEnabled;
+					data.IsEnabled = (bool)e.Row[_isEnabledColumn];
 					// The enabled count shown in the property panel depends on this flag, so the
 					// parent is redrawn.
 					this.Parent.Refresh();

@@ -316,14 +316,13 @@ namespace Agilent.BasebandStudio.N5103
 				string ueStr = (string)value;
 
 				// Parse and remove units
-				int iter = ueStr.IndexOf(" ns");
-				if (iter > -1)
+				int unitIndex = ueStr.IndexOf(" ns");
+				if (unitIndex > -1)
 				{
-					ueStr = ueStr.Substring(0,iter);
+					ueStr = ueStr.Substring(0,unitIndex);
 				}
 
-				double ueDouble = Convert.ToDouble(ueStr) * _secUnitMultiplier;
-				return (ueDouble);
+				return Convert.ToDouble(ueStr) * _secUnitMultiplier;
 			}
 			else
 			{
@@ -343,8 +342,7 @@ namespace Agilent.BasebandStudio.N5103
 				double  rounded = Math.Round(time_ns);
 				// Convert.ToInt32 throws OverflowException above int.MaxValue ns, which is about
 				// 2.147 s.
-				string timeStr = Convert.ToString(Convert.ToInt32(rounded)) + " ns";
-				return (timeStr);
+				return Convert.ToString(Convert.ToInt32(rounded)) + " ns";
 			}
 
 			else 
@@ -470,9 +468,7 @@ namespace Agilent.BasebandStudio.N5103
 		/// </summary>
 		protected override int ConvertPropertyEnumIndexToInternalEnumValue(int index)
 		{
-			int sampleWidthSel = index; // Mapping is determined by how you order the widthArr derived on above.
-
-			switch(sampleWidthSel)
+			switch(index) // Mapping is determined by how you order the widthArr derived on above.
 			{
 				case 0:
 					return((int)Uplink.SampleWidth.WIDTH_21);
@@ -680,9 +676,7 @@ namespace Agilent.BasebandStudio.N5103
 		/// </summary>
 		protected override int ConvertPropertyEnumIndexToInternalEnumValue(int index)
 		{
-			int typeSel = index; // Mapping is determined by how you order the eventArr derived on above.
-
-			switch(typeSel)
+			switch(index) // Mapping is determined by how you order the eventArr derived on above.
 			{
 				case 0:
 					return((int)Hardware.MarkerEventType.TX_SYNC);

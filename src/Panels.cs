@@ -51,7 +51,7 @@ namespace Agilent.BasebandStudio.N5103
             this._c.OnULCaptureCompleteEvent += new UplinkCaptureCompleteHandler(OnULCaptureCompleteEvent);
 
 
-            string  catestup = "1. Uplink AxC Setup";
+            string  categorySetup = "1. Uplink AxC Setup";
 
             string descOperatingState = "The operating state of uplink indicates whether uplink gets executed when the \"Run\" button is pressed.";
             string descAxC = "The ID of the antenna carrier that we want to capture data from. \n" +
@@ -81,42 +81,42 @@ namespace Agilent.BasebandStudio.N5103
             // The initial values given here are only a snapshot. Later reads go through
             // GetValueProcessing, which queries the controller each time.
             OperatingStateSpec = new PropertySpec
-                ("Operating State", typeof(System.Boolean), catestup, descOperatingState, _reTest.UplinkOpState,
+                ("Operating State", typeof(System.Boolean), categorySetup, descOperatingState, _reTest.UplinkOpState,
                     null, typeof(OnOffOptionConverter));
 
             AxCSpec = new PropertySpec
-                ("AxC", typeof(Int32), catestup, descAxC, _c.AntennaCarrierID);
+                ("AxC", typeof(Int32), categorySetup, descAxC, _c.AntennaCarrierID);
 
             SampleWidthSpec = new PropertySpec
-                ("IQ Sample Width", typeof(SampleWidth), catestup, descSamplesWidth, _c.SampleWidth, 
+                ("IQ Sample Width", typeof(SampleWidth), categorySetup, descSamplesWidth, _c.SampleWidth, 
                     null, typeof(SampleWidthConverter));
 
             OversamplingRatioSpec = new PropertySpec
-                ("Oversampling Ratio", typeof(OverSamplingRatio), catestup, descOversampling, _c.OverSamplingRatio,
+                ("Oversampling Ratio", typeof(OverSamplingRatio), categorySetup, descOversampling, _c.OverSamplingRatio,
                     null, typeof(OverSamplingRatioConverter));
 
             FramePackingOptionSpec = new PropertySpec
-                ("Frame Packing Option", typeof(FramePackingOption), catestup, descFramePacking, _c.FramePacking,
+                ("Frame Packing Option", typeof(FramePackingOption), categorySetup, descFramePacking, _c.FramePacking,
                     null, typeof(FramePackingOptionConverter));
 
             WWordAddressSpec = new PropertySpec
-                ("Word Address", typeof(Int32), catestup, descWordAddress, _c.WordAddress);
+                ("Word Address", typeof(Int32), categorySetup, descWordAddress, _c.WordAddress);
 
             BBitAddressSpec = new PropertySpec
-                ("Bit Address", typeof(Int32), catestup, descBitAddress, _c.BitAddress);
+                ("Bit Address", typeof(Int32), categorySetup, descBitAddress, _c.BitAddress);
 
             DestinationSpec = new PropertySpec
-                ("Destination", typeof(DestinationTypeEnum), catestup, descDestination, _reTest.GetUplinkController().DestinationType,
+                ("Destination", typeof(DestinationTypeEnum), categorySetup, descDestination, _reTest.GetUplinkController().DestinationType,
                     null, typeof(DestinationTypeConverter));
 
             // BinFileSaveEditor supplies the browse dialog, and StringConverter lets the path also
             // be typed in directly.
             DiskFileSpec = new PropertySpec
-                ("Disk File", typeof(string), catestup, descDiskFile, _c.FileName,
+                ("Disk File", typeof(string), categorySetup, descDiskFile, _c.FileName,
 					typeof(BinFileSaveEditor), typeof(StringConverter));
 
             NumberOfSamplesSpec = new PropertySpec
-                ("Number of Samples", typeof(ulong), catestup, descNumberOfSamples, _c.NumberOfSamples);
+                ("Number of Samples", typeof(ulong), categorySetup, descNumberOfSamples, _c.NumberOfSamples);
 
             // Entries are added in this order, which is the order the grid lists them within the
             // category.
