@@ -97,8 +97,7 @@ namespace Agilent.BasebandStudio.N5103
         /// <returns>Returns the image size</returns>
         protected override Size GetPreferredSize(Graphics g, object Value)
         {
-            Size s = new Size(16, 16);
-            return s;
+            return new Size(16, 16);
         }
 
 
@@ -118,15 +117,15 @@ namespace Agilent.BasebandStudio.N5103
             int indx = GetImageIndex(RowNum);
             if (indx != -1)
             {
-                Bitmap _bmp = new Bitmap(_imageList.Images[indx]);
+                Bitmap bmp = new Bitmap(_imageList.Images[indx]);
 
                 // paint backgroud first
                 g.FillRectangle(b, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
                 // The icon is centred horizontally and top-aligned. For example, a 40 px cell with
                 // a 16 px image gives an offset of (40 - 16) >> 1 = 12. If the image is wider than
                 // the cell, the offset is negative and the image overhangs to the left.
-                g.DrawImage(_bmp, Bounds.X + ((Bounds.Width - _bmp.Width) >> 1), Bounds.Y, _bmp.Width, _bmp.Height);
-                _bmp.Dispose();
+                g.DrawImage(bmp, Bounds.X + ((Bounds.Width - bmp.Width) >> 1), Bounds.Y, bmp.Width, bmp.Height);
+                bmp.Dispose();
             }
             else
             {
@@ -153,12 +152,12 @@ namespace Agilent.BasebandStudio.N5103
             // GetImageIndex returns only 0, 1, 2 or -1, so this test matches the != -1 test above.
             if (indx >= 0)
             {
-                Bitmap _bmp = new Bitmap(_imageList.Images[indx]);
+                Bitmap bmp = new Bitmap(_imageList.Images[indx]);
 
                 // paint backgroud first
                 g.FillRectangle(b, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
-                g.DrawImage(_bmp, Bounds.X + ((Bounds.Width - _bmp.Width) >> 1), Bounds.Y, _bmp.Width, _bmp.Height);
-                _bmp.Dispose();
+                g.DrawImage(bmp, Bounds.X + ((Bounds.Width - bmp.Width) >> 1), Bounds.Y, bmp.Width, bmp.Height);
+                bmp.Dispose();
             }
             else
             {
@@ -186,12 +185,12 @@ namespace Agilent.BasebandStudio.N5103
             int indx = GetImageIndex(RowNum);
             if (indx >= 0)
             {
-                Bitmap _bmp = new Bitmap(_imageList.Images[indx]);
+                Bitmap bmp = new Bitmap(_imageList.Images[indx]);
 
                 // paint backgroud first
                 g.FillRectangle(BackBrush, Bounds.X, Bounds.Y, Bounds.Width, Bounds.Height);
-                g.DrawImage(_bmp, Bounds.X + ((Bounds.Width - _bmp.Width) >> 1), Bounds.Y, _bmp.Width, _bmp.Height);
-                _bmp.Dispose();
+                g.DrawImage(bmp, Bounds.X + ((Bounds.Width - bmp.Width) >> 1), Bounds.Y, bmp.Width, bmp.Height);
+                bmp.Dispose();
             }
             else
             {

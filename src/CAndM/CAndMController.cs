@@ -31,7 +31,7 @@ namespace Agilent.BasebandStudio.N5103.CAndM
 		#region constants
 
 		private const int ControlWordsPerHyperframe = 256;
-		private const int ControlWordsPerUmtsFrame = 256 * 150;
+		private const int ControlWordsPerUmtsFrame = ControlWordsPerHyperframe * 150;
 		private const int Subchannels = 64;
 		private const int HdlcSubchannel = 1;
 		private const int FirstVendorSubchannel = 16;
@@ -662,11 +662,6 @@ namespace Agilent.BasebandStudio.N5103.CAndM
 		#region Controller
 
 		/// <summary>
-		/// Follows the line rate (see BitRateAdjustment; the frames are clamped to the rate's
-		/// maximum) and writes the bit rate to the hardware. RETest calls it after every line rate
-		/// change.
-		/// </summary>
-		/// <summary>
 		/// The HDLC bit rate achieved, as the hardware status reads last found it.
 		/// </summary>
 		protected override void AddStatusItems(StatusMonitorModel model)
@@ -674,6 +669,11 @@ namespace Agilent.BasebandStudio.N5103.CAndM
 			_achievedStatus = model.AddStatus("HDLC Bit Rate Achieved", "C&M", "The HDLC bit rate negotiated with the RE, in bit/s.", _hdlcBitRateAchieved.ToString());
 		}
 
+		/// <summary>
+		/// Follows the line rate (see BitRateAdjustment; the frames are clamped to the rate's
+		/// maximum) and writes the bit rate to the hardware. RETest calls it after every line rate
+		/// change.
+		/// </summary>
 		public override void PostLoad()
 		{
 			FollowLineRate();

@@ -531,9 +531,6 @@ namespace Agilent.BasebandStudio.N5103.Link
 		#region Controller
 
 		/// <summary>
-		/// Gives the link and its SFP cages the hardware.
-		/// </summary>
-		/// <summary>
 		/// The link state, as the hardware status reads last found it.
 		/// </summary>
 		protected override void AddStatusItems(StatusMonitorModel model)
@@ -541,6 +538,9 @@ namespace Agilent.BasebandStudio.N5103.Link
 			_linkStateStatus = model.AddStatus("Link State", "Link", "The CPRI link setup state.", _currentState.ToString());
 		}
 
+		/// <summary>
+		/// Gives the link and its SFP cages the hardware.
+		/// </summary>
 		public override void SetHardwareSystem(HgController hgController)
 		{
 			base.SetHardwareSystem(hgController);

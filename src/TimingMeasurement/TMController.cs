@@ -199,12 +199,12 @@ namespace Agilent.BasebandStudio.N5103.TimingMeasurement
 		/// </summary>
 		public double GetMeasurementUncertainty()
 		{
-			double[] correction = CorrectionInterval();
-			if(correction == null)
+			double[] interval = CorrectionInterval();
+			if(interval == null)
 			{
 				return CountPeriod;
 			}
-			return CountPeriod + Math.Abs(correction[1] - correction[0]) / 2;
+			return CountPeriod + Math.Abs(interval[1] - interval[0]) / 2;
 		}
 
 		/// <summary>

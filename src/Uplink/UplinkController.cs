@@ -199,7 +199,7 @@ namespace Agilent.BasebandStudio.N5103.Uplink
 			get { return _wordAddress; }
 			set
 			{
-				if(value < 1 || value > 15)
+				if(value < 1 || value > FrameBuilder.FrameBuilder.WORDS_PER_BASIC_FRAME - 1)
 				{
 					throw new ArgumentOutOfRangeException("WordAddress", value, "The word address must be 1 to 15.");
 				}
@@ -399,7 +399,7 @@ namespace Agilent.BasebandStudio.N5103.Uplink
 				bit = _bitAddress;
 			}
 			int start = word * wordLength + bit;
-			if(error == null && start + containerBits > 16 * wordLength)
+			if(error == null && start + containerBits > FrameBuilder.FrameBuilder.WORDS_PER_BASIC_FRAME * wordLength)
 			{
 				error = "The AxC container at W " + word + ", B " + bit + " does not fit in the basic frame at this link rate, sample width and oversampling ratio.";
 				return -1;
