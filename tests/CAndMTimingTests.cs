@@ -13,7 +13,7 @@ namespace Agilent.BasebandStudio.N5103.Tests
 	public class CAndMTimingTests
 	{
 		private const int WordsPerFrame = 38400;
-		private const double Count = 1.0 / 122880000.0;
+		private const double CountPeriod = 1.0 / 122880000.0;
 
 		private ArrayList _events = new ArrayList();
 
@@ -217,13 +217,13 @@ namespace Agilent.BasebandStudio.N5103.Tests
 			tm.StopTriggerSource = TriggerSource.UlBasicFrame;
 			hg.SfpSelect = SfpModuleOption.Sfp1;
 			hg.LineRate = Rate.EightX_3_072Mbps;
-			Assert.Equal(Count + 4e-9, tm.GetMeasurementUncertainty(), 15);
+			Assert.Equal(CountPeriod + 4e-9, tm.GetMeasurementUncertainty(), 15);
 
 			hg.LineRate = Rate.FourX_flexCPRI_2_7Mbps;
-			Assert.Equal(Count, tm.GetMeasurementUncertainty(), 15);
+			Assert.Equal(CountPeriod, tm.GetMeasurementUncertainty(), 15);
 			hg.SfpSelect = SfpModuleOption.Sfp2;
 			hg.LineRate = Rate.SixteenX_6_144Mbps;
-			Assert.Equal(Count, tm.GetMeasurementUncertainty(), 15);
+			Assert.Equal(CountPeriod, tm.GetMeasurementUncertainty(), 15);
 		}
 
 		[Fact]

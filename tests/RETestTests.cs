@@ -229,10 +229,10 @@ namespace Agilent.BasebandStudio.N5103.Tests
 				RETest t = Simulated();
 				t.GetLinkController().SfpModule = SfpModuleOption.Sfp2;
 				Assert.Equal(Rate.EightX_3_072Mbps, Hg(t).LineRate);
-				MarkerController marker2 = t.GetMarkerController();
-				marker2.Marker2Event = MarkerEventType.DL_NODEB;
-				marker2.Marker2Offset = 5;
-				Assert.Equal(7, marker2.GetOffsetUncertainty(1));
+				MarkerController markers = t.GetMarkerController();
+				markers.Marker2Event = MarkerEventType.DL_NODEB;
+				markers.Marker2Offset = 5;
+				Assert.Equal(7, markers.GetOffsetUncertainty(1));
 				Assert.Equal(5u + 50u, Hg(t).ReadRegister("Marker2Offset"));
 
 				t.GetTMController().StartTriggerSource = TriggerSource.ExtTrig2;
