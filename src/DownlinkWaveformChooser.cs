@@ -322,7 +322,7 @@ namespace Agilent.BasebandStudio.N5103
 					ueStr = ueStr.Substring(0,unitIndex);
 				}
 
-				return Convert.ToDouble(ueStr) * _secUnitMultiplier;
+				return (Convert.ToDouble(ueStr) * _secUnitMultiplier);
 			}
 			else
 			{
@@ -342,7 +342,7 @@ namespace Agilent.BasebandStudio.N5103
 				double  rounded = Math.Round(time_ns);
 				// Convert.ToInt32 throws OverflowException above int.MaxValue ns, which is about
 				// 2.147 s.
-				return Convert.ToString(Convert.ToInt32(rounded)) + " ns";
+				return (Convert.ToString(Convert.ToInt32(rounded)) + " ns");
 			}
 
 			else 
