@@ -123,7 +123,7 @@ namespace Agilent.BasebandStudio.N5103
 														 typeof(System.ComponentModel.StringConverter));
 			// The value is a ushort, so SetValueProcessing unboxes it with (ushort) and a boxed
 			// value of any other type throws InvalidCastException.
-			_uplinkNumUmtsFramesSpec      = new PropertySpec("Number of UMTS frames",        typeof(ushort),      s3, m11, _c.CaptureNumberUmtsFrames);
+			_uplinkNumUmtsFramesSpec  = new PropertySpec("Number of UMTS frames",        typeof(ushort),      s3, m11, _c.CaptureNumberUmtsFrames);
 			_uplinkTxResponseSpec     = new PropertySpec("Response to C&M Send",         typeof(bool),        s3, m12, _c.CaptureTxResponse, null, typeof(CmTxRespConverter));
             _uplinkRxTimeoutSpec      = new PropertySpec("Response Timeout (ms)",        typeof(uint),        s3, m13, _c.CaptureTimeout);
 
